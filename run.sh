@@ -69,9 +69,9 @@ case "${1:-start}" in
         install
         dotnet build "$ROOT/tests/DorveNor.Tests/DorveNor.Tests.csproj" -nologo -v q
         rm -f "$RUN/test.db"
-        DB=$RUN/test.db start
         trap stop EXIT
-        out=$(mono "$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" "$ROOT/tests/DorveNor.Tests/bin/DorveNor.Tests.dll" -noshadow 2>&1) && rc=0 || rc=$?
+        DB=$RUN/test.db start
+        out=$(mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" "$ROOT/tests/DorveNor.Tests/bin/DorveNor.Tests.dll" -noshadow 2>&1) && rc=0 || rc=$?
         echo "$out"
         echo "$out" | sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\), Skipped: \([0-9]*\).*/\1 \2 \3 \4/p' | { read -r t e f s; echo "$((t - e - f - s)) passed, $((e + f)) failed, $s skipped"; }
         exit $rc ;;

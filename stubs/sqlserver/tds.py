@@ -89,7 +89,7 @@ class Database:
         params = Params()
         for pname, default in json.loads(row[0]):
             params[pname.lower()] = None if default in ('', 'NULL', 'null') else self.db.execute("SELECT " + translate(default)).fetchone()[0]
-        params.update({k.lower(): v for k, v in given.items()})
+        params.update(given)
         return self.batch(row[1], params)
 
 
@@ -318,17 +318,15 @@ class Client(threading.Thread):
         name = 'sp_executesql' if size == 0xffff and r.unpack('H') == 10 else r.take(size * 2).decode('utf-16-le')
         r.take(2)
         try:
-            given = {}
+            given = []
             while r.pos < len(data):
                 pname = r.take(r.unpack('B') * 2).decode('utf-16-le').lstrip('@')
                 r.take(1)
-                given[pname] = r.value()
+                given.append((pname.lower(), r.value()))
             if name.lower() == 'sp_executesql':
-                values = list(given.values())
-                params = Params({k.lower(): v for k, v in list(given.items())[2:]})
-                found = db.batch(values[0], params)
+                found = db.batch(given[0][1], Params(given[2:]))
             else:
-                found = db.procedure(name, given)
+                found = db.procedure(name, dict(given))
             return bytes(results(found, True)) + b'\x79' + struct.pack('<i', 0) + done(0xfe, 0)
         except sqlite3.Error as e:
             return error(str(e)) + done(0xfe, 0x02)
