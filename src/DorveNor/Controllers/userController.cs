@@ -10,18 +10,19 @@ namespace DorveNor.Controllers
     {
         public ActionResult pendingusers()
         {
-            UserModel um = new UserModel();
-            um.UserType = 0;
-            um.PageHeading = "Pending users";
-            um.dtUser = um.ViewUser();
-            return View("viewuser", um);
+            return viewuser(0, "Pending users");
         }
 
         public ActionResult activeusers()
         {
+            return viewuser(1, "Active users");
+        }
+
+        private ActionResult viewuser(int UserType, string PageHeading)
+        {
             UserModel um = new UserModel();
-            um.UserType = 1;
-            um.PageHeading = "Active users";
+            um.UserType = UserType;
+            um.PageHeading = PageHeading;
             um.dtUser = um.ViewUser();
             return View("viewuser", um);
         }
