@@ -183,7 +183,7 @@ class Reader:
 
     def value(self):
         kind = self.unpack('B')
-        if kind in (0x26, 0x68, 0x6d, 0x6f, 0x24):
+        if kind in (0x26, 0x68, 0x6d, 0x6f):
             self.take(1)
             size = self.unpack('B')
             raw = self.take(size)
@@ -195,10 +195,8 @@ class Reader:
                 return raw[0]
             if kind == 0x6d:
                 return struct.unpack('<d' if size == 8 else '<f', raw)[0]
-            if kind == 0x24:
-                return raw.hex()
-            days, part = struct.unpack('<iI' if size == 8 else '<HH', raw)
-            when = EPOCH + datetime.timedelta(days=days, seconds=part / 300 if size == 8 else part * 60)
+            days, ticks = struct.unpack('<iI', raw)
+            when = EPOCH + datetime.timedelta(days=days, seconds=ticks / 300)
             return when.strftime('%Y-%m-%d %H:%M:%S.%f')[:23]
         if kind in (0x6a, 0x6c):
             self.take(2)
@@ -209,10 +207,9 @@ class Reader:
             sign = self.unpack('B')
             number = int.from_bytes(self.take(size - 1), 'little') / 10 ** scale
             return number if sign else -number
-        if kind in (0xe7, 0xef, 0xa7, 0xaf, 0xa5):
+        if kind == 0xe7:
             maxlen = self.unpack('H')
-            if kind != 0xa5:
-                self.take(5)
+            self.take(5)
             if maxlen == 0xffff:
                 total = self.unpack('Q')
                 if total == 0xffffffffffffffff:
@@ -228,9 +225,7 @@ class Reader:
                 if size == 0xffff:
                     return None
                 raw = self.take(size)
-            if kind == 0xa5:
-                return bytes(raw)
-            return bytes(raw).decode('utf-16-le' if kind in (0xe7, 0xef) else 'latin-1')
+            return bytes(raw).decode('utf-16-le')
         raise sqlite3.OperationalError('Parameter type 0x%02x is not supported.' % kind)
 
 
