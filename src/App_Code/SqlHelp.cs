@@ -9,12 +9,11 @@ using System.Text;
 public class SqlHelp
 {
     public static string mainConnectionString;
-    public static SqlConnection cn;
+    public SqlConnection cn = new SqlConnection(mainConnectionString);
 
     static SqlHelp()
     {
         mainConnectionString = ConfigurationManager.ConnectionStrings["ConnectionString"].ToString();
-        cn = new SqlConnection(mainConnectionString);
     }
     /// <summary>
     /// open connection.
@@ -51,10 +50,9 @@ public class SqlHelp
     {
         if (Parameters.Length != 0)
         {
-            foreach (var item in Parameters)
+            for (int i = 0; i < Parameters.Length; i = i + 2)
             {
-                string ParameterName = GetParameterName(item);
-                cmd.Parameters.AddWithValue("@" + ParameterName, item);
+                cmd.Parameters.AddWithValue("@" + Parameters[i], Parameters[i + 1]);
             }
         }
     }
@@ -79,7 +77,7 @@ public class SqlHelp
     /// Get query for insertion
     /// </summary>
     /// <param name="TableName">insert into Table Name</param>
-    /// <param name="Parameters">Column and Variable Pair Parameter</param>
+    /// <param name="Parameters">Column and Value Pair Parameter</param>
     private string InsertQuery(string TableName, params string[] Parameters)
         {
             string sql = "";
@@ -91,7 +89,7 @@ public class SqlHelp
                 {
                     string ColumnName = Parameters[i].ToString();
                     K.Append(ColumnName + ",");
-                    C.Append("@" + Parameters[i + 1].ToString() + ",");
+                    C.Append("@" + ColumnName + ",");
                 }
                 string ColumnString = K.ToString();
                 string VariableString = C.ToString();
@@ -130,7 +128,7 @@ public class SqlHelp
     /// <param name="TableName">update Table_Name</param>
     /// <param name="ColumnName">condition clause Column Name</param>
     /// <param name="ColumnValue">condition clause Column Value</param>
-    /// <param name="Parameters">Column and Variable Pair Parameter</param>
+    /// <param name="Parameters">Column and Value Pair Parameter</param>
     private string UpdateQuery(string TableName, string ColumnName, string ColumnValue, params string[] Parameters)
     {
         string sql = "";
@@ -140,7 +138,7 @@ public class SqlHelp
             for (int i = 0; i < Parameters.Length; i = i + 2)
             {
                 string ColumnV = Parameters[i].ToString();
-                K.Append(Parameters[i + 1].ToString() + "= @" + ColumnV + ",");
+                K.Append(ColumnV + "= @" + ColumnV + ",");
             }
             string ColString = K.ToString();
             sql = string.Format("update {0} set {1} where {2}=@ConditionValue", TableName, ColString.Substring(0, ColString.Length - 1), ColumnName);
@@ -183,6 +181,8 @@ public class SqlHelp
         }
         catch (Exception ex)
         {
+            CloseConnection();
+            throw;
         }
     }
 
@@ -198,6 +198,8 @@ public class SqlHelp
         }
         catch (Exception ex)
         {
+            CloseConnection();
+            throw;
         }
     }
     /// <summary>
@@ -216,6 +218,8 @@ public class SqlHelp
         }
         catch (Exception ex)
         {
+            CloseConnection();
+            throw;
         }
 
     }
@@ -234,6 +238,8 @@ public class SqlHelp
         }
         catch (Exception ex)
         {
+            CloseConnection();
+            throw;
         }
 
     }

@@ -10,7 +10,7 @@ public static class XSS
 {
     private static readonly Regex PotentialXssAttackRegex = new Regex(PotentialXssAttackExpression, RegexOptions.IgnoreCase);
        
-    public const string PotentialXssAttackExpression = @"(http(s)*(%3a|:))|(ftp(s)*(%3a|:))|(javascript)|(alert)|(((\%3C) <)[^\n]+((\%3E) >))";
+    public const string PotentialXssAttackExpression = @"(http(s)*(%3a|:))|(ftp(s)*(%3a|:))|(javascript)|(alert)|(((\%3C)|<)[^\n]+((\%3E)|>))";
 
     public static bool IsXssAttack(string Url="")
     {

@@ -132,7 +132,7 @@ namespace CommonFunc
             string word_Char = "";
             if (text != null)
             {
-                int NoOfCh = text.ToString().Trim().Length > NoOfCharacter ? NoOfCharacter : text.Length;
+                int NoOfCh = text.ToString().Trim().Length > NoOfCharacter ? NoOfCharacter : text.Trim().Length;
                 text = text.ToString().Trim().Substring(0, NoOfCh).ToString().Trim();
                 string[] wordArray = text.Split(' ');
                 int TotalWords = wordArray.Length == 1 ? 1 : wordArray.Length;
@@ -152,7 +152,7 @@ namespace CommonFunc
         /// </summary>
         public static string GetFirstParagraphText(string htmltext)
         {
-            Match m = Regex.Match(htmltext, @"<p\s*(.+?)\s*>\s*(.+?)\s*</p>");
+            Match m = Regex.Match(htmltext, @"<p\s*(.*?)\s*>\s*(.+?)\s*</p>");
             if (m.Success)
             {
                 string firstparagraph = m.Groups[0].Value.ToString().Trim();
@@ -170,7 +170,7 @@ namespace CommonFunc
         /// </summary>
         public static string GetFirstParagraph(string htmltext)
         {
-            Match m = Regex.Match(htmltext, @"<p\s*(.+?)\s*>\s*(.+?)\s*</p>");
+            Match m = Regex.Match(htmltext, @"<p\s*(.*?)\s*>\s*(.+?)\s*</p>");
             if (m.Success)
             {
                 return m.ToString();
@@ -182,12 +182,13 @@ namespace CommonFunc
         public static string ShortenString_LastWord(string content, int noOfCharacter)
         {
 
-            if (content.Length > noOfCharacter)
+            if (content.Trim().Length > noOfCharacter)
             {
                 content = content.ToString().Trim();
                 int LastIndexof = content.LastIndexOf(" ");
                 string LastWord = content.Substring(LastIndexof + 1, content.Length - LastIndexof - 1);
                 int lenth = noOfCharacter - LastWord.Length - 3;
+                if (lenth < 0) return ShortenString(content, noOfCharacter);
                 string Tstatement = content.Substring(0, lenth);
                 string statement = Tstatement + "..." + LastWord;
                 return statement;
@@ -198,7 +199,7 @@ namespace CommonFunc
         public static string ShortenString(string content, int noOfCharacter)
         {
 
-            if (content.Length > noOfCharacter)
+            if (content.Trim().Length > noOfCharacter)
             {
                 content = content.ToString().Trim();
                 int LastIndexof = content.LastIndexOf(" ");
@@ -262,7 +263,7 @@ namespace CommonFunc
                 if (h > 0) sb.Append(words0[h] + "Hundred ");
                 if (u > 0 || t > 0)
                 {
-                    if (h > 0 || i == 0) sb.Append("and ");
+                    if (h > 0 || (i == 0 && first > 0)) sb.Append("and ");
                     if (t == 0)
                         sb.Append(words0[u]);
                     else if (t == 1)
@@ -298,7 +299,8 @@ namespace CommonFunc
             {
                 string ParameterName = item.Name;
                 object ParameterValue = Source.GetType().GetProperty(ParameterName, BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public) != null ? Source.GetType().GetProperty(ParameterName, BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public).GetValue(Source, null) : null;
-                item.SetValue(Destination, ParameterValue, null);
+                if (item.CanWrite && Source.GetType().GetProperty(ParameterName, BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public) != null)
+                    item.SetValue(Destination, ParameterValue, null);
             }
 
             return Destination;
@@ -372,7 +374,7 @@ namespace CommonFunc
             {
                 result += item + delimeter;
             }
-            if (!lastDelimeter)
+            if (!lastDelimeter && result.Length > 0)
             {
                 result = result.Substring(0, result.Length - delimeter.Length);
             }
@@ -405,7 +407,7 @@ namespace CommonFunc
             foreach (FileSystemAccessRule rule in rules)
             {
                 string UserName = rule.IdentityReference.Value;
-                if (rule.FileSystemRights != FileSystemRights.FullControl)
+                if (rule.FileSystemRights != FileSystemRights.FullControl && UserName == WindowsIdentity.GetCurrent().Name)
                 {
                     FileSecurity LatestfileSecurity = System.IO.File.GetAccessControl(TheFullPath);
                     FileSystemAccessRule UserAccountRule = new FileSystemAccessRule(UserName,

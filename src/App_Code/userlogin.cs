@@ -14,10 +14,14 @@ public class Userlogin
     {
         string UserDetail = JsonConvert.SerializeObject(ClassName);
         var timeout = RememberMe == true ? 5000 : 60;
-        FormsAuthenticationTicket ticket = new FormsAuthenticationTicket(1, Email, DateTime.Now, DateTime.Now.AddMinutes(timeout), false, UserDetail);
+        FormsAuthenticationTicket ticket = new FormsAuthenticationTicket(1, Email, DateTime.Now, DateTime.Now.AddMinutes(timeout), RememberMe, UserDetail);
         string encrypted = FormsAuthentication.Encrypt(ticket);
         string cookiename = CookieName != "" ? CookieName : FormsAuthentication.FormsCookieName;
         HttpCookie cookie = new HttpCookie(cookiename, encrypted);
+        if (RememberMe)
+        {
+            cookie.Expires = ticket.Expiration;
+        }
         HttpContext.Current.Response.Cookies.Add(cookie);
         if (ReturnUrl != "")
         {

@@ -61,15 +61,14 @@ namespace CommonFunc
             byte[] key = Encoding.UTF8.GetBytes(System.Configuration.ConfigurationManager.AppSettings["SecurityKey"]);
             if (useHashing)
             {
-                using (MD5 md5 = MD5.Create()) { key = md5.ComputeHash(key); }
+                using (SHA256 sha = SHA256.Create()) { key = sha.ComputeHash(key); }
             }
-            using (TripleDES des = TripleDES.Create())
+            using (Aes aes = Aes.Create())
             {
-                des.Key = key;
-                des.Mode = CipherMode.ECB;
-                des.Padding = PaddingMode.PKCS7;
+                aes.Key = key;
+                aes.GenerateIV();
                 byte[] data = Encoding.UTF8.GetBytes(text);
-                return Convert.ToBase64String(des.CreateEncryptor().TransformFinalBlock(data, 0, data.Length));
+                return Convert.ToBase64String(aes.IV.Concat(aes.CreateEncryptor().TransformFinalBlock(data, 0, data.Length)).ToArray());
             }
         }
     }

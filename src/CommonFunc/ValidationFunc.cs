@@ -71,7 +71,7 @@ namespace CommonFunc
                                             ? Convert.ToString(attr.GetType().GetProperty("ErrorMessage").GetValue(attr, null))
                                             : "";
 
-                                if (modelType.ToLower() == "int")
+                                if (modelType.ToLower() == "int32")
                                 {
                                     if (!CheckFunc.IsNumeric(value))
                                     {
@@ -79,7 +79,7 @@ namespace CommonFunc
                                         valid = false;
                                     }
                                 }
-                                if (modelType.ToLower() == "double" || modelType.ToLower() == "float")
+                                if (modelType.ToLower() == "double" || modelType.ToLower() == "single")
                                 {
                                     if (!CheckFunc.IsDouble(value))
                                     {
@@ -95,7 +95,7 @@ namespace CommonFunc
                                         errMsg += "<li>" + name + ": " + errorMsg + "</li>";
                                         valid = false;
                                     }
-                                    if (modelType.ToLower() == "int")
+                                    if (modelType.ToLower() == "int32")
                                     {
                                         if (Convert.ToInt32(value) <= 0)
                                         {
@@ -154,7 +154,7 @@ namespace CommonFunc
                                 }
                                 if (attr is RangeAttribute)
                                 {
-                                    if (int.Parse(value) < int.Parse((attr as RangeAttribute).Minimum.ToString()) || int.Parse(value) > int.Parse((attr as RangeAttribute).Maximum.ToString()))
+                                    if (!CheckFunc.IsDouble(value) || Convert.ToDouble(value) < Convert.ToDouble((attr as RangeAttribute).Minimum) || Convert.ToDouble(value) > Convert.ToDouble((attr as RangeAttribute).Maximum))
                                     {
                                         errMsg += "<li>" + name + " Min Range should be " + (attr as RangeAttribute).Minimum + " and Max Range should be " + (attr as RangeAttribute).Maximum + "</li>";
                                         valid = false;
@@ -569,7 +569,7 @@ namespace CommonFunc
 
             string extraMessage = "";
 
-            if (!(password.Length > Length))
+            if (!(password.Length >= Length))
             {
                 valid = false;
             }

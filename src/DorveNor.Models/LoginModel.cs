@@ -33,6 +33,7 @@ namespace DorveNor.Models.Login
                 _param[1] = new SqlParameter("@UserEmail", email);
                 _param[2] = new SqlParameter("@pic", profile.Image.url);
                 obj.ExecuteStoreProcedure("proc_tblUserLogin_Insert", _param);
+                HttpContext.Current.Session["NewUser"] = email;
             }
             else if (dt != null && BasicFunc.SetParamValue(dt.Rows[0], "Status") == "1" && BasicFunc.SetParamValue(dt.Rows[0], "RoleName") != "")
             {

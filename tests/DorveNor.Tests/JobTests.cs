@@ -38,13 +38,17 @@ namespace DorveNor.Tests
 
             Assert.Contains("Welcome, Admin", admin.Page("/dashboard"));
             Assert.Equal("/candidate/viewcandidate", Site.Location(new Site().Get("/login?code=admin%40dorvenor.local&ReturnUrl=%2fcandidate%2fviewcandidate")));
+            Assert.Equal("/dashboard", Site.Location(new Site().Get("/login?code=admin%40dorvenor.local&ReturnUrl=http%3A%2F%2Fexample.org%2F")));
 
+            string stranger = Site.Unique("stranger") + "@example.com";
+            new Site().Get("/login/thankyou?email=" + WebUtility.UrlEncode(stranger));
             string email = Site.Unique("new") + "@example.com";
             Site newcomer = new Site();
             string thankyou = Site.Location(newcomer.Get("/login?code=" + WebUtility.UrlEncode(email)));
             Assert.Equal("/login/thankyou?email=" + email.Replace("@", "%40"), thankyou);
             Assert.Contains("waits for an Admin's approval", newcomer.Page(thankyou));
             Assert.Contains(email + " has been signed up", Site.Mails(email));
+            Assert.DoesNotContain(stranger, Site.Mails(email));
             Assert.StartsWith("/login/thankyou", Site.Location(newcomer.Get("/login?code=" + WebUtility.UrlEncode(email))));
             Assert.StartsWith("/login?ReturnUrl", Site.Location(newcomer.Get("/dashboard")));
         }

@@ -62,6 +62,86 @@ namespace DorveNor.Tests
             Assert.False(SpecialCharacterFunc.Alias("senior developer"));
         }
 
+        class Scores
+        {
+            [Required(ErrorMessage = "Enter years")]
+            public int Years { get; set; }
+            [Range(1, 10)]
+            public string Level { get; set; }
+            [Range(0.5, 9.5)]
+            public string Weight { get; set; }
+        }
+
+        [Fact]
+        public void ValidateModelData_checks_int_properties_and_ranges()
+        {
+            validate bad = ValidationFunc.ValidateModelData<Scores>(new Scores { Years = 0, Level = "", Weight = "2.5" });
+            Assert.False(bad.isValid);
+            Assert.Contains("<li>Years: Enter years</li>", bad.Message);
+            Assert.Contains("<li>Level Min Range should be 1 and Max Range should be 10</li>", bad.Message);
+            Assert.DoesNotContain("Weight", bad.Message);
+            Assert.True(ValidationFunc.ValidateModelData<Scores>(new Scores { Years = 3, Level = "7", Weight = "9" }).isValid);
+            Assert.True(ValidationFunc.PasswordComplexity("Abcdef1!", 8).isValid);
+        }
+
+        class Profile
+        {
+            public string Name { get; set; }
+            public string Mail { get; set; }
+            public string Display { get { return Name + " <" + Mail + ">"; } }
+        }
+
+        [Fact]
+        public void BasicFunc_shortens_spells_joins_and_copies_plain_input()
+        {
+            Assert.Equal("Ola Nordmann", BasicFunc.GetWord_CharacterLength(" Ola Nordmann ", 20));
+            Assert.Equal("Hello", BasicFunc.GetFirstParagraphText("<p>Hello</p><p class=\"lead\">World</p>"));
+            Assert.Equal("<p>Hello</p>", BasicFunc.GetFirstParagraph("<p>Hello</p><p>World</p>"));
+            Assert.Equal("Senior...developer", BasicFunc.ShortenString_LastWord("Senior backend developer", 18));
+            Assert.Equal("Supercalif...", BasicFunc.ShortenString_LastWord("Supercalifragilistic", 10));
+            Assert.Equal("Ola Nordmann  ", BasicFunc.ShortenString("Ola Nordmann  ", 12));
+            Assert.Equal("Five", BasicFunc.NumbersToWords(5));
+            Assert.Equal("One Thousand and Five", BasicFunc.NumbersToWords(1005));
+            Assert.Equal("", new string[0].JoinArray(","));
+            Assert.Equal("a,b", new[] { "a", "b" }.JoinArray(","));
+
+            Profile copy = BasicFunc.CopyPropertyValues(new Profile { Mail = "kept@example.com" }, new { name = "Ola" });
+            Assert.Equal("Ola", copy.Name);
+            Assert.Equal("kept@example.com", copy.Mail);
+        }
+
+        [Fact]
+        public void XSS_finds_tags_in_a_query_and_lets_plain_text_pass()
+        {
+            Assert.True(XSS.isMatch("name=<b>Ola</b>"));
+            Assert.True(XSS.isMatch("name=%3Cb%3EOla"));
+            Assert.False(XSS.isMatch("name=Ola+Nordmann&skills=C%23"));
+        }
+
+        [Fact]
+        public void SecurityFunc_Encrypt_gives_a_new_text_each_time()
+        {
+            Assert.NotEqual(SecurityFunc.Encrypt("12", true), SecurityFunc.Encrypt("12", true));
+        }
+
+        class EmptyFile : System.Web.HttpPostedFileBase
+        {
+            public override int ContentLength { get { return 0; } }
+            public override string FileName { get { return ""; } }
+        }
+
+        class Files : System.Web.HttpFileCollectionBase
+        {
+            public override int Count { get { return 1; } }
+            public override System.Web.HttpPostedFileBase this[int index] { get { return new EmptyFile(); } }
+        }
+
+        [Fact]
+        public void Common_UploadData_without_a_chosen_file_is_an_error()
+        {
+            Assert.Equal("Error, Invalid", Common.UploadData(new Files(), "1", "en", "page"));
+        }
+
         [Fact]
         public void CheckFunc_rules()
         {
@@ -98,6 +178,19 @@ namespace DorveNor.Tests
             Assert.Equal("Inserted with SqlHelp", dt.Rows[0]["Description"]);
             Assert.Equal("Admin", dt.Rows[0]["RoleName"]);
             Assert.IsType<System.DateTime>(dt.Rows[0]["CreateDate"]);
+        }
+
+        [Fact]
+        public void SqlHelp_inserts_and_updates_column_value_pairs_also_at_once_and_throws_on_errors()
+        {
+            string name = System.Guid.NewGuid().ToString("N");
+            System.Threading.Tasks.Parallel.For(0, 40, i => new SqlHelp().InsertData("tblPosition", "PositionName", "Position", "Description", name + " " + i));
+            new SqlHelp().UpdateData("tblPosition", "Description", name + " 3", "PositionName", "Lead");
+            DataTable dt = DataLayer.Instance.SelectDatatable("Select PositionName, Description from tblPosition where Description like '" + name + "%'");
+            Assert.Equal(40, dt.Rows.Count);
+            Assert.Equal("Lead", dt.Select("Description = '" + name + " 3'")[0]["PositionName"]);
+            Assert.Equal(39, dt.Select("PositionName = 'Position'").Length);
+            Assert.ThrowsAny<System.Exception>(() => new SqlHelp().InsertData("tblNoSuchTable", "Name", "x"));
         }
 
         [Fact]

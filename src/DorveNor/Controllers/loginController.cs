@@ -21,7 +21,7 @@ namespace DorveNor.Controllers
 
                 ReturnUrl = ReturnUrl == null ? "" : ReturnUrl;
                 lm.GetUserprofile(code, ReturnUrl);
-                string url = ((ReturnUrl != null && ReturnUrl != "") ? ReturnUrl : "/dashboard");
+                string url = ((ReturnUrl != null && ReturnUrl != "" && CommonFunc.CheckFunc.IsLocalUrl(ReturnUrl)) ? ReturnUrl : "/dashboard");
                 return Redirect(url);
                 
 
@@ -55,7 +55,7 @@ namespace DorveNor.Controllers
             // code for sending emailid to admin
        
             string getadminemailid = CommonFunctions.getadminemailid(1);
-            if (getadminemailid.Length > 0)
+            if (getadminemailid.Length > 0 && Session["NewUser"] != null && Session["NewUser"].ToString() == Request.QueryString["email"])
             {
                 string filepath = System.AppDomain.CurrentDomain.BaseDirectory + "content\\mailer.html";
 
@@ -64,10 +64,11 @@ namespace DorveNor.Controllers
                 string mailbody = str.ReadToEnd();
                 mailbody = mailbody.Replace("$$Heading$$", "New User Sign-In!");
                 
-                mailbody = mailbody.Replace("$$Content$$", Request.QueryString["email"] + " has been signed up on DorveNor application, Please review and assign a role.");
+                mailbody = mailbody.Replace("$$Content$$", HttpUtility.HtmlEncode(Request.QueryString["email"]) + " has been signed up on DorveNor application, Please review and assign a role.");
 
                 str.Close();
                 CommonFunctions.Email_Send("New Signin Request - DorveNor", getadminemailid, mailbody);
+                Session.Remove("NewUser");
 
             }
 

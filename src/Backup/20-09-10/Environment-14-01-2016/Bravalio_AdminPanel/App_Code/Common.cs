@@ -111,6 +111,7 @@ public class Common
                         if (!vData.isValid)
                         {
                             lblmsg = vData.Message;
+                            continue;
                         }
                         string FileName = System.IO.Path.GetFileNameWithoutExtension(item.FileName);
                         FileName = CommonFunc.ReplaceFunc.Alias(FileName);
@@ -180,7 +181,7 @@ public class Common
         return items;
     }
 
-    public static void UploadEditorImage(string ContentPart, String Path)
+    public static string UploadEditorImage(string ContentPart, String Path)
     {
 
         StringBuilder builder = new StringBuilder(ContentPart);
@@ -212,6 +213,7 @@ public class Common
                 }
             }
         }
+        return builder.ToString();
     }
     public static int updateGallery(int id, string title, string alt, int displayorder, string language)
     {
@@ -245,7 +247,7 @@ public class Common
                 for (int i = 0; i < flGallerys.Count; i++)
                 {
                     var file = flGallerys[i];
-                    if (file != null)
+                    if (file != null && file.ContentLength > 0)
                     {
                         string fName = "";
                         CommonFunc.validate vData = CommonFunc.ValidationFunc.ImageValidate(file, ".png, .jpg, .jpeg, .gif", 800, 720);
@@ -266,7 +268,7 @@ public class Common
                 for (int i = 0; i < flGallerys.Count; i++)
                 {
                     var file = flGallerys[i];
-                    if (file != null)
+                    if (file != null && file.ContentLength > 0)
                     {
                         string fullname = arSmall[n];
                         int LDot = fullname.LastIndexOf(".");
@@ -298,6 +300,10 @@ public class Common
                     }
                 }
                 //File Upload End
+                if (gid.Length == 0)
+                {
+                    return output;
+                }
                 output = "success";
                 gid = gid.Substring(0, gid.Length - 1);
 
