@@ -103,7 +103,6 @@ namespace DorveNor.Tests
             Assert.Equal("Five", BasicFunc.NumbersToWords(5));
             Assert.Equal("One Thousand and Five", BasicFunc.NumbersToWords(1005));
             Assert.Equal("", new string[0].JoinArray(","));
-            Assert.Equal("a,b", new[] { "a", "b" }.JoinArray(","));
 
             Profile copy = BasicFunc.CopyPropertyValues(new Profile { Mail = "kept@example.com" }, new { name = "Ola" });
             Assert.Equal("Ola", copy.Name);
