@@ -115,8 +115,8 @@ public class Common
                         }
                         string FileName = System.IO.Path.GetFileNameWithoutExtension(item.FileName);
                         FileName = CommonFunc.ReplaceFunc.Alias(FileName);
-                        string Extinction = System.IO.Path.GetExtension(item.FileName);
-                        fName = FileName + Extinction;
+                        string Extension = System.IO.Path.GetExtension(item.FileName);
+                        fName = FileName + Extension;
                         ImageName = ImageName + fName + ",";
                         CommonFunc.UploadFunc.SaveAsOptimised(item, HttpContext.Current.Server.MapPath(filepath + "/" + fName.ToString().Trim()));
                     }
@@ -273,10 +273,10 @@ public class Common
                         string fullname = arSmall[n];
                         int LDot = fullname.LastIndexOf(".");
                         string FileName = fullname.Substring(0, fullname.LastIndexOf("."));
-                        string Extention = fullname.Substring(LDot, fullname.Length - LDot);
-                        string fnameFree = FileName + "-free" + Extention;
-                        string fnameSmall = FileName + "-240" + Extention;
-                        string fnameLarge = FileName + "-440" + Extention;
+                        string Extension = fullname.Substring(LDot, fullname.Length - LDot);
+                        string fnameFree = FileName + "-free" + Extension;
+                        string fnameSmall = FileName + "-240" + Extension;
+                        string fnameLarge = FileName + "-440" + Extension;
                         file.SaveAs(HttpContext.Current.Server.MapPath("/" + System.Configuration.ConfigurationManager.AppSettings["Galleryimage"].ToString().Trim() + fnameFree.ToString().Trim()));
                         SqlParameter[] pm = { 
                                            new SqlParameter("@ID", int.Parse(sid)),

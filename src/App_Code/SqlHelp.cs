@@ -58,13 +58,13 @@ public class SqlHelp
     }
 
 
-    private void CreateParameters<T>(object K, ref SqlCommand cmd)
+    private void CreateParameters<T>(object Model, ref SqlCommand cmd)
     {
         foreach (var item in typeof(T).GetProperties())
         {
         
             string ParameterName = item.Name;
-            string ParameterValue = Convert.ToString(K.GetType().GetProperty(ParameterName).GetValue(K, null));
+            string ParameterValue = Convert.ToString(Model.GetType().GetProperty(ParameterName).GetValue(Model, null));
             if (ParameterValue != null && ParameterValue != "")
             {
                 cmd.Parameters.AddWithValue("@" + ParameterName, ParameterValue);
@@ -83,41 +83,41 @@ public class SqlHelp
             string sql = "";
             if (Parameters.Length != 0)
             {
-                StringBuilder K = new StringBuilder();
-                StringBuilder C = new StringBuilder();
+                StringBuilder Columns = new StringBuilder();
+                StringBuilder Variables = new StringBuilder();
                 for (int i = 0; i < Parameters.Length; i = i + 2)
                 {
                     string ColumnName = Parameters[i].ToString();
-                    K.Append(ColumnName + ",");
-                    C.Append("@" + ColumnName + ",");
+                    Columns.Append(ColumnName + ",");
+                    Variables.Append("@" + ColumnName + ",");
                 }
-                string ColumnString = K.ToString();
-                string VariableString = C.ToString();
+                string ColumnString = Columns.ToString();
+                string VariableString = Variables.ToString();
                 sql = string.Format("insert into {0} ({1}) values ({2})", TableName, ColumnString.Substring(0, ColumnString.Length - 1), VariableString.Substring(0, VariableString.Length - 1));
             }
             return sql;
         }
 
 
-    private string InsertQuery<T>(object K,string TableName)
+    private string InsertQuery<T>(object Model,string TableName)
     {
         string sql = "";
-        StringBuilder Str = new StringBuilder();
-        StringBuilder Val = new StringBuilder();
+        StringBuilder Columns = new StringBuilder();
+        StringBuilder Variables = new StringBuilder();
         foreach (var item in typeof(T).GetProperties())
         {
 
             string ParameterName = item.Name;
-            string ParameterValue = Convert.ToString(K.GetType().GetProperty(ParameterName).GetValue(K, null));
+            string ParameterValue = Convert.ToString(Model.GetType().GetProperty(ParameterName).GetValue(Model, null));
             if (ParameterValue != null && ParameterValue != "")
             {
-                Str.Append(ParameterName + ",");
-                Val.Append("@" + ParameterName.ToString() + ",");               
+                Columns.Append(ParameterName + ",");
+                Variables.Append("@" + ParameterName.ToString() + ",");               
             }
 
         }
-        string ColumnString = Str.ToString();
-        string VariableString = Val.ToString();
+        string ColumnString = Columns.ToString();
+        string VariableString = Variables.ToString();
 
         sql = string.Format("insert into {0} ({1}) values ({2})", TableName, ColumnString.Substring(0, ColumnString.Length - 1), VariableString.Substring(0, VariableString.Length - 1));
         return sql;
@@ -134,34 +134,34 @@ public class SqlHelp
         string sql = "";
         if (Parameters.Length != 0)
         {
-            StringBuilder K = new StringBuilder();
+            StringBuilder Columns = new StringBuilder();
             for (int i = 0; i < Parameters.Length; i = i + 2)
             {
                 string ColumnV = Parameters[i].ToString();
-                K.Append(ColumnV + "= @" + ColumnV + ",");
+                Columns.Append(ColumnV + "= @" + ColumnV + ",");
             }
-            string ColString = K.ToString();
+            string ColString = Columns.ToString();
             sql = string.Format("update {0} set {1} where {2}=@ConditionValue", TableName, ColString.Substring(0, ColString.Length - 1), ColumnName);
         }
         return sql;
         }
 
-    private string UpdateQuery<T>(object K, string TableName, string ColumnName, string ColumnValue)
+    private string UpdateQuery<T>(object Model, string TableName, string ColumnName, string ColumnValue)
     {
         string sql = "";
-        StringBuilder K1 = new StringBuilder();      
+        StringBuilder Columns = new StringBuilder();      
         foreach (var item in typeof(T).GetProperties())
         {
             string ParameterName = item.Name;
-            string ParameterValue = Convert.ToString(K.GetType().GetProperty(ParameterName).GetValue(K, null));
+            string ParameterValue = Convert.ToString(Model.GetType().GetProperty(ParameterName).GetValue(Model, null));
             if (ParameterValue != null && ParameterValue != "")
             {
-                K1.Append(ParameterName + "= @" + ParameterName + ",");  
+                Columns.Append(ParameterName + "= @" + ParameterName + ",");  
             }
      
         }
 
-        string ColString = K1.ToString();
+        string ColString = Columns.ToString();
         sql = string.Format("update {0} set {1} where {2}=@ConditionValue", TableName, ColString.Substring(0, ColString.Length - 1), ColumnName);
         return sql;
     }
@@ -186,10 +186,10 @@ public class SqlHelp
         }
     }
 
-   public void InsertData<T>(object K ,string TableName)
+   public void InsertData<T>(object Model ,string TableName)
     {
-        SqlCommand cmd = new SqlCommand(InsertQuery<T>(K, TableName), cn);
-        CreateParameters<T>(K, ref cmd);
+        SqlCommand cmd = new SqlCommand(InsertQuery<T>(Model, TableName), cn);
+        CreateParameters<T>(Model, ref cmd);
         try
         {
             OpenConnection();
@@ -225,10 +225,10 @@ public class SqlHelp
     }
 
 
-    public void UpdateData<T>(object K, string TableName, string ColumnName, string ColumnValue)
+    public void UpdateData<T>(object Model, string TableName, string ColumnName, string ColumnValue)
     {
-        SqlCommand cmd = new SqlCommand(UpdateQuery<T>(K, TableName, ColumnName, ColumnValue), cn);
-        CreateParameters<T>(K, ref cmd);
+        SqlCommand cmd = new SqlCommand(UpdateQuery<T>(Model, TableName, ColumnName, ColumnValue), cn);
+        CreateParameters<T>(Model, ref cmd);
         cmd.Parameters.AddWithValue("@ConditionValue", (object)ColumnValue ?? DBNull.Value);
         try
         {

@@ -10,9 +10,9 @@ using CommonFunc;
 /// </summary>
 public class Userlogin
 {
-    public static void AuthoriseUser<T>(T ClassName, string Email, bool RememberMe = false, string ReturnUrl = "", string CookieName = "")
+    public static void AuthoriseUser<T>(T UserClass, string Email, bool RememberMe = false, string ReturnUrl = "", string CookieName = "")
     {
-        string UserDetail = JsonConvert.SerializeObject(ClassName);
+        string UserDetail = JsonConvert.SerializeObject(UserClass);
         var timeout = RememberMe == true ? 5000 : 60;
         FormsAuthenticationTicket ticket = new FormsAuthenticationTicket(1, Email, DateTime.Now, DateTime.Now.AddMinutes(timeout), RememberMe, UserDetail);
         string encrypted = FormsAuthentication.Encrypt(ticket);

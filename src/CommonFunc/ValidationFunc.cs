@@ -29,7 +29,7 @@ namespace CommonFunc
             }
             return whole.ToArray();
         }
-        public static validate ValidateModelData<T>(object K, params object[] Parameters)
+        public static validate ValidateModelData<T>(object Model, params object[] Parameters)
         {
             validate V = new validate();
             bool valid = true;
@@ -62,8 +62,8 @@ namespace CommonFunc
                         }
                         foreach (Attribute attr in attributes)
                         {
-                            var tableName = K.GetType().Name.ToString();
-                            var value = Convert.ToString(K.GetType().GetProperty(name).GetValue(K, null));
+                            var tableName = Model.GetType().Name.ToString();
+                            var value = Convert.ToString(Model.GetType().GetProperty(name).GetValue(Model, null));
 
                             if ((modelType.ToLower() == "httppostedfilebase" && value != null && value != "") || modelType.ToLower() != "httppostedfilebase")
                             {
@@ -196,8 +196,8 @@ namespace CommonFunc
                                 }
                                 if (attr is StringLengthAttribute)
                                 {
-                                    var County = lengthValidate(value, (attr as StringLengthAttribute).MinimumLength, (attr as StringLengthAttribute).MaximumLength);
-                                    if (!County)
+                                    var validLength = lengthValidate(value, (attr as StringLengthAttribute).MinimumLength, (attr as StringLengthAttribute).MaximumLength);
+                                    if (!validLength)
                                     {
                                         errMsg += "<li>" + name + ": " + errorMsg + "</li>";
                                         valid = false;

@@ -87,7 +87,7 @@ namespace DorveNor.Models.Applicants
     public class InterviewInputs : BaseClass
     {
         DataLayer obj = DataLayer.Instance;
-        public string ApplicantdID { get; set; }
+        public string ApplicantID { get; set; }
         [Required(ErrorMessage = "Alert! Select status")]
         public string ddlStatus { get; set; }
         [Required(ErrorMessage = "Alert! Enter feedback")]
@@ -99,7 +99,7 @@ namespace DorveNor.Models.Applicants
 
         public void DisplayApplicantsStatus()
         {
-            int id = BasicFunc.ToInt32(ApplicantdID);
+            int id = BasicFunc.ToInt32(ApplicantID);
             dtApplicant = obj.SelectDatatable(ApplicantsDetail.ApplicantsQuery + "where t.ApplicantID=" + id);
             dtInputs = obj.SelectDatatable("Select t.Status, t.Feedback, t.CreateDate, t1.UserName from tblInterviewInputs t left outer join tblUserLogin t1 on (t.UserID=t1.UserID) where t.ApplicantID=" + id + " order by t.InputID");
         }
@@ -109,7 +109,7 @@ namespace DorveNor.Models.Applicants
             validate V = ValidationFunc.ValidateModelData<InterviewInputs>(this);
             if (!V.isValid) { alert(V.Message, false); return; }
             SqlParameter[] _param = new SqlParameter[4];
-            _param[0] = new SqlParameter("@ApplicantID", BasicFunc.ToInt32(ApplicantdID));
+            _param[0] = new SqlParameter("@ApplicantID", BasicFunc.ToInt32(ApplicantID));
             _param[1] = new SqlParameter("@Status", ddlStatus);
             _param[2] = new SqlParameter("@Feedback", Feedback);
             _param[3] = new SqlParameter("@UserID", UserID);

@@ -21,13 +21,13 @@ namespace DorveNor.Controllers
                     return RedirectToAction("index", "applicants");
                 }
             }
-            ApplicantsDetail ad1 = new ApplicantsDetail();
-            ad1.dtApplicant = ad1.DisplayApplicants(BasicFunc.ToInt32(id));
-            if ((ad1.dtApplicant == null) || (ad1.dtApplicant.Rows.Count == 0))
+            ApplicantsDetail ad = new ApplicantsDetail();
+            ad.dtApplicant = ad.DisplayApplicants(BasicFunc.ToInt32(id));
+            if ((ad.dtApplicant == null) || (ad.dtApplicant.Rows.Count == 0))
             {
                 return Redirect("/applicants");
             }
-            return View(ad1);
+            return View(ad);
         }
                 
         [CustomAuthorize(Roles = "Admin, Recruiter")]
@@ -46,10 +46,10 @@ namespace DorveNor.Controllers
             //reopen applicant
             if ((btnActivate != null) && (btnActivate.Length > 0) && (btnActivate.Split('_')[0] == "Activate"))
             {
-                string[] hii = btnActivate.Split('_');
-                int get_candint = ((hii.Length) > 1 ? BasicFunc.ToInt32(hii[1].ToString()) : 0);
-                ad.ActivatereOpenApplicant(get_candint);
-                if (get_candint == 0) { ad.alert("Alert! Please try again", false); }
+                string[] btnParts = btnActivate.Split('_');
+                int candidateID = (btnParts.Length > 1 ? BasicFunc.ToInt32(btnParts[1]) : 0);
+                ad.ActivatereOpenApplicant(candidateID);
+                if (candidateID == 0) { ad.alert("Alert! Please try again", false); }
             }
 
             
@@ -97,10 +97,10 @@ namespace DorveNor.Controllers
             //reopen applicant
             if ((btnActivate != null) && (btnActivate.Length > 0) && (btnActivate.Split('_')[0] == "Activate"))
             {
-                string[] hii = btnActivate.Split('_');
-                int get_candint = ((hii.Length) > 1 ? BasicFunc.ToInt32(hii[1].ToString()) : 0);
-                ad.ActivatereOpenApplicant(get_candint);
-                if (get_candint == 0) { ad.alert("Alert! Please try again", false); }
+                string[] btnParts = btnActivate.Split('_');
+                int candidateID = (btnParts.Length > 1 ? BasicFunc.ToInt32(btnParts[1]) : 0);
+                ad.ActivatereOpenApplicant(candidateID);
+                if (candidateID == 0) { ad.alert("Alert! Please try again", false); }
             }
 
             
@@ -119,7 +119,7 @@ namespace DorveNor.Controllers
             InterviewInputs inp = new InterviewInputs();            
             if (ApplicantID > 0)
             {
-                inp.ApplicantdID = ApplicantID.ToString();                
+                inp.ApplicantID = ApplicantID.ToString();                
                 inp.DisplayApplicantsStatus();
             }
             else
@@ -137,7 +137,7 @@ namespace DorveNor.Controllers
         {            
             if (ApplicantID > 0)
             {
-                inp.ApplicantdID = ApplicantID.ToString();
+                inp.ApplicantID = ApplicantID.ToString();
                 
             }
             else

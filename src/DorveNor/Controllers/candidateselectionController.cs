@@ -52,10 +52,10 @@ namespace DorveNor.Controllers
 
                 if ((btnReject != null) && (btnReject.Length > 0) && (btnReject.Split('_')[0] == "Reject"))
                 {
-                    string[] abc = btnReject.Split('_');
-                    int get_candint = ((abc.Length) > 1 ? BasicFunc.ToInt32(abc[1].ToString()) : 0);
-                    if (get_candint == 0) { sm.alert("Alert! Please try again", false); }
-                    sm.MoveToSelect(get_candint);
+                    string[] btnParts = btnReject.Split('_');
+                    int candidateID = (btnParts.Length > 1 ? BasicFunc.ToInt32(btnParts[1]) : 0);
+                    if (candidateID == 0) { sm.alert("Alert! Please try again", false); }
+                    sm.MoveToSelect(candidateID);
                 }
 
                 
@@ -100,12 +100,12 @@ namespace DorveNor.Controllers
 
                 if ((btnApprove != null) && (btnApprove.Length > 0) && (btnApprove.Split('_')[0] == "Approve"))
                 {
-                    string[] abc = btnApprove.Split('_');
-                    int get_candint = ((abc.Length) > 1 ? BasicFunc.ToInt32(abc[1].ToString()) : 0);
-                    if (get_candint == 0) { am.alert("Alert! Please try again", false); }
+                    string[] btnParts = btnApprove.Split('_');
+                    int candidateID = (btnParts.Length > 1 ? BasicFunc.ToInt32(btnParts[1]) : 0);
+                    if (candidateID == 0) { am.alert("Alert! Please try again", false); }
 
 
-                    am.ApproveCand(get_candint);
+                    am.ApproveCand(candidateID);
                     if (am.MessageType == "danger")
                     {
 
@@ -115,10 +115,10 @@ namespace DorveNor.Controllers
 
                 if ((btnReject != null) && (btnReject.Length > 0) && (btnReject.Split('_')[0] == "Reject"))
                 {
-                    string[] abc = btnReject.Split('_');
-                    int get_candint = ((abc.Length) > 1 ? BasicFunc.ToInt32(abc[1].ToString()) : 0);
-                    if (get_candint == 0) { am.alert("Alert! Please try again", false); }
-                    am.RejectCand(get_candint);
+                    string[] btnParts = btnReject.Split('_');
+                    int candidateID = (btnParts.Length > 1 ? BasicFunc.ToInt32(btnParts[1]) : 0);
+                    if (candidateID == 0) { am.alert("Alert! Please try again", false); }
+                    am.RejectCand(candidateID);
 
                 }
 

@@ -11,12 +11,12 @@ namespace DorveNor.Controllers
     {
         // GET: comments
 
-        [Route("~/applicants/comments/{ApplicantdID}/{CommentID?}")]
-        public ActionResult addcomments(int ApplicantdID, string CommentID)
+        [Route("~/applicants/comments/{ApplicantID}/{CommentID?}")]
+        public ActionResult addcomments(int ApplicantID, string CommentID)
         {
 
             ApplicantsComment ac = new ApplicantsComment();
-            ac.ApplicantID = ApplicantdID;
+            ac.ApplicantID = ApplicantID;
             if (CommentID != null)
             {
                 if (!CheckFunc.IsNumeric(CommentID))
@@ -34,10 +34,10 @@ namespace DorveNor.Controllers
         }
 
         [HttpPost]
-        [Route("~/applicants/comments/{ApplicantdID}/{CommentID?}")]
-        public ActionResult addcomments(ApplicantsComment ac, int ApplicantdID, string CommentID, string btnsubmit)
+        [Route("~/applicants/comments/{ApplicantID}/{CommentID?}")]
+        public ActionResult addcomments(ApplicantsComment ac, int ApplicantID, string CommentID, string btnsubmit)
         {
-            ac.ApplicantID = ApplicantdID;
+            ac.ApplicantID = ApplicantID;
             if (CommentID != null)
             {
                 if (!CheckFunc.IsNumeric(CommentID))
