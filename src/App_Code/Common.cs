@@ -68,7 +68,6 @@ public class Common
     }
     public static List<SelectListItem> ChkSelectList_Update(List<SelectListItem> items, string seleted)
     {
-        DataLayer dal = DataLayer.Instance;
         if (items != null && items.Count > 0)
         {
             foreach (SelectListItem item in items)
@@ -82,7 +81,6 @@ public class Common
     }
     public static List<T> ChkSelectList_Update<T>(List<T> items, string seleted)
     {
-        DataLayer dal = DataLayer.Instance;
         if (items != null && items.Count > 0)
         {
             foreach (T item in items)
@@ -225,7 +223,7 @@ public class Common
                                     new SqlParameter("@ImageAltTag",HttpUtility.HtmlEncode(alt)),
                                     new SqlParameter("@Language",HttpUtility.HtmlEncode(language)),
                                     new SqlParameter("@DisplayOrder",displayorder)
-                                }; ;
+                                };
         DataTable dta1 = dal.ExecuteStoreProcedure("proc_tblGallery_T", pm1);
         if (dta1 != null)
         {

@@ -87,7 +87,7 @@ public class SqlHelp
                 StringBuilder Variables = new StringBuilder();
                 for (int i = 0; i < Parameters.Length; i = i + 2)
                 {
-                    string ColumnName = Parameters[i].ToString();
+                    string ColumnName = Parameters[i];
                     Columns.Append(ColumnName + ",");
                     Variables.Append("@" + ColumnName + ",");
                 }
@@ -112,7 +112,7 @@ public class SqlHelp
             if (ParameterValue != null && ParameterValue != "")
             {
                 Columns.Append(ParameterName + ",");
-                Variables.Append("@" + ParameterName.ToString() + ",");               
+                Variables.Append("@" + ParameterName + ",");               
             }
 
         }
@@ -137,7 +137,7 @@ public class SqlHelp
             StringBuilder Columns = new StringBuilder();
             for (int i = 0; i < Parameters.Length; i = i + 2)
             {
-                string ColumnV = Parameters[i].ToString();
+                string ColumnV = Parameters[i];
                 Columns.Append(ColumnV + "= @" + ColumnV + ",");
             }
             string ColString = Columns.ToString();
@@ -176,10 +176,10 @@ public class SqlHelp
         try
         {
             OpenConnection();
-            int K = cmd.ExecuteNonQuery();
+            cmd.ExecuteNonQuery();
             CloseConnection();
         }
-        catch (Exception ex)
+        catch (Exception)
         {
             CloseConnection();
             throw;
@@ -193,10 +193,10 @@ public class SqlHelp
         try
         {
             OpenConnection();
-            int o = cmd.ExecuteNonQuery();
+            cmd.ExecuteNonQuery();
             CloseConnection();
         }
-        catch (Exception ex)
+        catch (Exception)
         {
             CloseConnection();
             throw;
@@ -213,10 +213,10 @@ public class SqlHelp
         try
         {
             OpenConnection();
-            int K = cmd.ExecuteNonQuery();
+            cmd.ExecuteNonQuery();
             CloseConnection();
         }
-        catch (Exception ex)
+        catch (Exception)
         {
             CloseConnection();
             throw;
@@ -233,10 +233,10 @@ public class SqlHelp
         try
         {
             OpenConnection();
-            int o = cmd.ExecuteNonQuery();
+            cmd.ExecuteNonQuery();
             CloseConnection();
         }
-        catch (Exception ex)
+        catch (Exception)
         {
             CloseConnection();
             throw;

@@ -84,7 +84,6 @@ namespace CommonFunc
 
         public static string GetIP4Address()
         {
-            HttpContext tip = HttpContext.Current;
             string ip = HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"];
 
 
@@ -135,7 +134,7 @@ namespace CommonFunc
                 int NoOfCh = text.ToString().Trim().Length > NoOfCharacter ? NoOfCharacter : text.Trim().Length;
                 text = text.ToString().Trim().Substring(0, NoOfCh).ToString().Trim();
                 string[] wordArray = text.Split(' ');
-                int TotalWords = wordArray.Length == 1 ? 1 : wordArray.Length;
+                int TotalWords = wordArray.Length;
                 StringBuilder str = new StringBuilder();
                 for (int i = 0; i < TotalWords; i++)
                 {
@@ -157,7 +156,6 @@ namespace CommonFunc
             {
                 string firstparagraph = m.Groups[0].Value.ToString().Trim();
                 int startPosition = firstparagraph.IndexOf(">");
-                int endPosition = firstparagraph.IndexOf("</");
                 string firstparagraphtext = firstparagraph.Substring(startPosition + 1, firstparagraph.Length - startPosition - 5);
                 return firstparagraphtext;
 
@@ -202,8 +200,6 @@ namespace CommonFunc
             if (content.Trim().Length > noOfCharacter)
             {
                 content = content.ToString().Trim();
-                int LastIndexof = content.LastIndexOf(" ");
-                string LastWord = content.Substring(LastIndexof + 1, content.Length - LastIndexof - 1);
                 int lenth = noOfCharacter;
                 string Tstatement = content.Substring(0, lenth);
                 string statement = Tstatement + "...";
@@ -390,7 +386,6 @@ namespace CommonFunc
         public static void Create(string DirectoryPath, string DirectoryName)
         {
             string DirPath = DirectoryPath + "/" + DirectoryName;
-            DirectoryInfo dir = new DirectoryInfo(DirPath);
             if (!Directory.Exists(DirPath))
             {
                 Directory.CreateDirectory(DirPath);

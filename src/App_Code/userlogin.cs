@@ -53,7 +53,7 @@ public class Userlogin
 /// </summary>
 public class Users
 {
-    public Users Instance = new Users();
+    public static Users Instance = new Users();
 	private Users()
 	{
 	}

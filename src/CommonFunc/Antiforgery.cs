@@ -14,7 +14,7 @@ namespace CommonFunc
             if (tokenOutput == stripInputGarbage || stripInputGarbage == stripEnd)
                 throw new InvalidOperationException("Oops! The Html.AntiForgeryToken() method seems to return something I did not expect.");
 
-            return new MvcHtmlString(string.Format("{0}", stripEnd));
+            return new MvcHtmlString(stripEnd);
         }
     }
 }

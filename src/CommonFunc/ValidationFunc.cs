@@ -25,7 +25,6 @@ namespace CommonFunc
             foreach (var prop in typeof(T).GetProperties())
             {
                 whole.AddRange(prop.GetCustomAttributes(false));
-                var name = prop.Name;
             }
             return whole.ToArray();
         }
@@ -33,16 +32,13 @@ namespace CommonFunc
         {
             validate V = new validate();
             bool valid = true;
-            string ModelName = typeof(T).Name;
-            string baseModelType = typeof(T).Name.Replace("Model", "ViewModel");
-            baseModelType = char.ToLowerInvariant(baseModelType[0]) + baseModelType.Substring(1);
             string errMsgAll = "";
             foreach (var prop in typeof(T).GetProperties())
             {
                 var attributes = prop.GetCustomAttributes(false);
                 var name = prop.Name;
                 string errMsg = "";
-                if (Parameters.Length == 0 || Parameters.Contains(name) || Parameters.Length == 0)
+                if (Parameters.Length == 0 || Parameters.Contains(name))
                 {
                     var modelType = prop.PropertyType.Name.ToString().Trim();
                     if ((attributes == null || attributes.Length == 0))
@@ -51,7 +47,6 @@ namespace CommonFunc
                     }
                     else
                     {
-                        int i = 1;
                         bool isAllowHTML = false;
                         foreach (Attribute attr in attributes)
                         {
@@ -62,7 +57,6 @@ namespace CommonFunc
                         }
                         foreach (Attribute attr in attributes)
                         {
-                            var tableName = Model.GetType().Name.ToString();
                             var value = Convert.ToString(Model.GetType().GetProperty(name).GetValue(Model, null));
 
                             if ((modelType.ToLower() == "httppostedfilebase" && value != null && value != "") || modelType.ToLower() != "httppostedfilebase")
@@ -204,12 +198,11 @@ namespace CommonFunc
                                     }
                                 }
                             }
-                            i++;
                         }
                     }
                 }
                 if (errMsg.Length > 0)
-                    errMsgAll += string.Format("{0}", errMsg);
+                    errMsgAll += errMsg;
             }
             V.isValid = valid;
             V.Message = errMsgAll;
@@ -249,11 +242,9 @@ namespace CommonFunc
         {
             ValidationContext context = new ValidationContext(k, null, null);
             List<ValidationResult> results = new List<ValidationResult>();
-            List<ValidationAttribute> attributes = new List<ValidationAttribute>();
 
 
             bool valid = Validator.TryValidateObject(k, context, results);
-            PropertyInfo b = k.GetType().GetProperty("flBackground");
 
 
             var sb = new StringBuilder();
@@ -270,7 +261,6 @@ namespace CommonFunc
         public static validate ImageValidate(HttpPostedFileBase fileMainImage, string format = "", float width = 0, float height = 0)
         {
             validate V = new validate();
-            bool valid = true;
             format = format == "" ? ".png, .jpg, .jpeg, .gif" : format;
             if (fileMainImage != null && fileMainImage.ContentLength > 0)
             {
@@ -328,7 +318,6 @@ namespace CommonFunc
         public static validate ImageValidateRatio(HttpPostedFileBase fileMainImage, float width, float height, string format = "")
         {
             validate V = new validate();
-            bool valid = true;
             format = format == "" ? ".png, .jpg, .jpeg, .gif" : format;
             if (fileMainImage != null && fileMainImage.ContentLength > 0)
             {
@@ -373,7 +362,6 @@ namespace CommonFunc
         public static validate ImageValidateRatioMinSize(HttpPostedFileBase fileMainImage, string format = "", int width = 0, int height = 0)
         {
             validate V = new validate();
-            bool valid = true;
             format = format == "" ? ".png, .jpg, .jpeg, .gif" : format;
             if (fileMainImage != null && fileMainImage.ContentLength > 0)
             {
@@ -394,13 +382,6 @@ namespace CommonFunc
                     if (imgwidth < width && imgheight < height)
                     {
                         V.Message = "Invalid Size ! (Allowed Min Size | " + width + " * " + height + ")";
-                        V.isValid = false;
-                        return V;
-                    }
-
-                    if ((imgwidth / imgheight) != ((float)width / height))
-                    {
-                        V.Message = "Invalid image ration ! (Allowed | " + width + " * " + height + " (" + (width / height) + ") )";
                         V.isValid = false;
                         return V;
                     }
@@ -432,7 +413,6 @@ namespace CommonFunc
         public static validate MultiImageValidate(HttpFileCollectionBase fileMainImage, string format = "", int maximage = 0, float width = 0, float height = 0)
         {
             validate V = new validate();
-            bool valid = true;
             format = format == "" ? ".png, .jpg, .jpeg, .gif" : format;
             if (fileMainImage != null && fileMainImage.Count > 0)
             {
@@ -497,7 +477,6 @@ namespace CommonFunc
         public static validate MultiImageValidateRatioMinSize(HttpFileCollectionBase fileMainImage, string format = "", int maximage = 0, float width = 0, float height = 0)
         {
             validate V = new validate();
-            bool valid = true;
             format = format == "" ? ".png, .jpg, .jpeg, .gif" : format;
             if (fileMainImage != null && fileMainImage.Count > 0)
             {
@@ -530,13 +509,6 @@ namespace CommonFunc
                         if (imgwidth < width && imgheight < height)
                         {
                             V.Message = "Invalid Size ! (Allowed Min Size | " + width + " * " + height + ")";
-                            V.isValid = false;
-                            return V;
-                        }
-
-                        if ((imgwidth / imgheight) != (width / height))
-                        {
-                            V.Message = "Invalid image ration ! (Allowed | " + width + " * " + height + " (" + (width / height) + ") )";
                             V.isValid = false;
                             return V;
                         }

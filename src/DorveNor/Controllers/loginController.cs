@@ -59,7 +59,7 @@ namespace DorveNor.Controllers
             {
                 string filepath = System.AppDomain.CurrentDomain.BaseDirectory + "content\\mailer.html";
 
-                StreamReader str = System.IO.File.OpenText((filepath));
+                StreamReader str = System.IO.File.OpenText(filepath);
 
                 string mailbody = str.ReadToEnd();
                 mailbody = mailbody.Replace("$$Heading$$", "New User Sign-In!");
