@@ -11,9 +11,9 @@ using Microsoft.ApplicationBlocks.Data;
 
 public class Common
 {
-    public static String lblmsg;
-    public static string ImageName;
-    public static List<gallerylist> GalleryList { get; set; }
+    public static String lblmsg { get { return HttpContext.Current.Items["lblmsg"] as String; } set { HttpContext.Current.Items["lblmsg"] = value; } }
+    public static string ImageName { get { return HttpContext.Current.Items["ImageName"] as string; } set { HttpContext.Current.Items["ImageName"] = value; } }
+    public static List<gallerylist> GalleryList { get { return HttpContext.Current.Items["GalleryList"] as List<gallerylist>; } set { HttpContext.Current.Items["GalleryList"] = value; } }
 
     public static List<SelectListItem> FillSelectList(string query, string Text, string Value, string DefaultSelectedCharcter = "")
     {
@@ -199,7 +199,7 @@ public class Common
                     {
                         using (var bitmap = new System.Drawing.Bitmap(stream))
                         {
-                            var virtualPath = Path + iNo.ToString().Trim() + Convert.ToString(DateTime.Now.Year + "" + DateTime.Now.Month + "" + DateTime.Now.Day + "" + DateTime.Now.Hour + "" + DateTime.Now.Second + "" + DateTime.Now.Millisecond) + ".jpg";
+                            var virtualPath = Path + iNo.ToString().Trim() + DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".jpg";
                             var filePath = HttpContext.Current.Server.MapPath("/" + virtualPath);
                             bitmap.Save(filePath);
 

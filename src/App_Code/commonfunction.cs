@@ -73,13 +73,14 @@ namespace CommonFunc
         {
 
             HttpWebRequest objRequest = (HttpWebRequest)System.Net.WebRequest.Create(url);
-            HttpWebResponse objResponse = (HttpWebResponse)objRequest.GetResponse();
-            StreamReader responseStream = new StreamReader(objResponse.GetResponseStream());
+            using (HttpWebResponse objResponse = (HttpWebResponse)objRequest.GetResponse())
+            using (StreamReader responseStream = new StreamReader(objResponse.GetResponseStream()))
+            {
+                string retVal = responseStream.ReadToEnd();
 
-            string retVal = responseStream.ReadToEnd();
-
-            responseStream.Close();
-            return retVal;
+                responseStream.Close();
+                return retVal;
+            }
         }
 
         public static string GetIP4Address()

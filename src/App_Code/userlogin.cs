@@ -38,7 +38,15 @@ public class Userlogin
         HttpCookie authCookie = HttpContext.Current.Request.Cookies[cookiename];
         if (authCookie != null)
         {
-            FormsAuthenticationTicket ticket = FormsAuthentication.Decrypt(authCookie.Value);
+            FormsAuthenticationTicket ticket = null;
+            try
+            {
+                ticket = FormsAuthentication.Decrypt(authCookie.Value);
+            }
+            catch (Exception)
+            {
+                // an empty or tampered cookie: not signed in
+            }
             if (ticket != null && !ticket.Expired)
             {
                 UserClass = JsonConvert.DeserializeObject<T>(ticket.UserData);

@@ -107,8 +107,8 @@ namespace CommonFunc
                                     }
                                 }
 
-                                //Special Character Check
-                                if (isAllowHTML)
+                                //Special Character Check, once for each property
+                                if (isAllowHTML && attr == attributes[0])
                                 {
                                     if (!SpecialCharacterFunc.TextAreaString(HttpUtility.HtmlDecode(value)))
                                     {
@@ -118,7 +118,7 @@ namespace CommonFunc
                                 }
                                 else
                                 {
-                                    if (!isAllowHTML)
+                                    if (!isAllowHTML && attr == attributes[0])
                                     {
                                         if (name.ToLower().Contains("title") || name.ToLower().Contains("heading"))
                                         {
@@ -277,6 +277,7 @@ namespace CommonFunc
                     System.Drawing.Image imagetowork = System.Drawing.Image.FromStream(fileMainImage.InputStream);
                     float imgwidth = imagetowork.PhysicalDimension.Width;
                     float imgheight = imagetowork.PhysicalDimension.Height;
+                    imagetowork.Dispose();
 
                     if (width != 0 && height == 0)
                     {
@@ -322,9 +323,9 @@ namespace CommonFunc
             if (fileMainImage != null && fileMainImage.ContentLength > 0)
             {
                 var imagename = "";
-                if (UploadFunc.CheckUploadFileExt(fileMainImage, ".jpg, .jpeg") != "success")
+                if (UploadFunc.CheckUploadFileExt(fileMainImage, format) != "success")
                 {
-                    V.Message = "Images - Invalid file format ! (Allowed | *.jpg,*.jpeg |)";
+                    V.Message = "Images - Invalid file format ! (Allowed | " + format + " |)";
                     V.isValid = false;
                     return V;
                 }
@@ -334,6 +335,7 @@ namespace CommonFunc
                     System.Drawing.Image imagetowork = System.Drawing.Image.FromStream(fileMainImage.InputStream);
                     float imgwidth = imagetowork.PhysicalDimension.Width;
                     float imgheight = imagetowork.PhysicalDimension.Height;
+                    imagetowork.Dispose();
 
                     if ((imgwidth / imgheight) != (width / height))
                     {
@@ -366,9 +368,9 @@ namespace CommonFunc
             if (fileMainImage != null && fileMainImage.ContentLength > 0)
             {
                 var imagename = "";
-                if (UploadFunc.CheckUploadFileExt(fileMainImage, ".jpg, .jpeg") != "success")
+                if (UploadFunc.CheckUploadFileExt(fileMainImage, format) != "success")
                 {
-                    V.Message = "Images - Invalid file format ! (Allowed | *.jpg,*.jpeg |)";
+                    V.Message = "Images - Invalid file format ! (Allowed | " + format + " |)";
                     V.isValid = false;
                     return V;
                 }
@@ -378,6 +380,7 @@ namespace CommonFunc
                     System.Drawing.Image imagetowork = System.Drawing.Image.FromStream(fileMainImage.InputStream);
                     float imgwidth = imagetowork.PhysicalDimension.Width;
                     float imgheight = imagetowork.PhysicalDimension.Height;
+                    imagetowork.Dispose();
 
                     if (imgwidth < width && imgheight < height)
                     {
@@ -429,9 +432,9 @@ namespace CommonFunc
                 for (int i = 0; i < fileMainImage.Count; i++)
                 {
                     HttpPostedFileBase FileBase = fileMainImage[i];
-                    if (UploadFunc.CheckUploadFileExt(FileBase, ".jpg, .jpeg") != "success")
+                    if (UploadFunc.CheckUploadFileExt(FileBase, format) != "success")
                     {
-                        V.Message = "Images - Invalid file format ! (Allowed | *.jpg,*.jpeg |)";
+                        V.Message = "Images - Invalid file format ! (Allowed | " + format + " |)";
                         V.isValid = false;
                         return V;
                     }
@@ -441,6 +444,7 @@ namespace CommonFunc
                         System.Drawing.Image imagetowork = System.Drawing.Image.FromStream(FileBase.InputStream);
                         float imgwidth = imagetowork.PhysicalDimension.Width;
                         float imgheight = imagetowork.PhysicalDimension.Height;
+                        imagetowork.Dispose();
 
                         if (width != 0 && height == 0)
                         {
@@ -493,9 +497,9 @@ namespace CommonFunc
                 for (int i = 0; i < fileMainImage.Count; i++)
                 {
                     HttpPostedFileBase FileBase = fileMainImage[i];
-                    if (UploadFunc.CheckUploadFileExt(FileBase, ".jpg, .jpeg") != "success")
+                    if (UploadFunc.CheckUploadFileExt(FileBase, format) != "success")
                     {
-                        V.Message = "Images - Invalid file format ! (Allowed | *.jpg,*.jpeg |)";
+                        V.Message = "Images - Invalid file format ! (Allowed | " + format + " |)";
                         V.isValid = false;
                         return V;
                     }
@@ -505,6 +509,7 @@ namespace CommonFunc
                         System.Drawing.Image imagetowork = System.Drawing.Image.FromStream(FileBase.InputStream);
                         float imgwidth = imagetowork.PhysicalDimension.Width;
                         float imgheight = imagetowork.PhysicalDimension.Height;
+                        imagetowork.Dispose();
 
                         if (imgwidth < width && imgheight < height)
                         {

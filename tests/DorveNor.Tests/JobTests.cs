@@ -51,6 +51,10 @@ namespace DorveNor.Tests
             Assert.DoesNotContain(stranger, Site.Mails(email));
             Assert.StartsWith("/login/thankyou", Site.Location(newcomer.Get("/login?code=" + WebUtility.UrlEncode(email))));
             Assert.StartsWith("/login?ReturnUrl", Site.Location(newcomer.Get("/dashboard")));
+
+            var emptyCookie = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, Site.Url + "/dashboard");
+            emptyCookie.Headers.Add("Cookie", ".MONOAUTH=; .ASPXAUTH=");
+            Assert.StartsWith("/login?ReturnUrl", Site.Location(new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { AllowAutoRedirect = false, UseCookies = false }).SendAsync(emptyCookie).Result));
         }
 
         [Fact]
@@ -175,7 +179,13 @@ namespace DorveNor.Tests
         [Fact]
         public void Applicants_are_listed_and_a_rejected_one_reopened()
         {
+            DataLayer.Instance.SelectDatatable("Delete from tblApplicants");
+            Assert.Equal(HttpStatusCode.OK, admin.Get("/applicants").StatusCode);
+            Assert.Equal(HttpStatusCode.OK, admin.Get("/applicants/position").StatusCode);
+            Assert.Equal("/applicants/position", Site.Location(admin.Get("/applicants/position/abc")));
+
             string[] s = Selection();
+            Assert.Equal("/applicants/position", Site.Location(admin.Get("/applicants/position/99999")));
             admin.Post("/candidateselection/approve/" + s[0], "btnReject", "Reject_" + s[1]);
             Assert.Contains("<td>Rejected</td>", admin.Page("/applicants/Index/" + s[0]));
             Assert.Contains("/applicants/position/" + s[0], admin.Page("/applicants"));
@@ -222,6 +232,7 @@ namespace DorveNor.Tests
             string[] s = Selection();
             string applicant = Site.Id(admin.Page("/applicants/position/" + s[0]), "/applicants/position/" + s[0], "/applicants/comments/"), path = "/applicants/comments/" + applicant;
             Assert.Contains("Alert! Enter comment", admin.PostPage(path, "Comment", "", "btnsubmit", "Submit"));
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(admin.PostPage(path, "Comment", "Costs $100", "btnsubmit", "Submit"), "Special Character not Allowed"));
             admin.PostPage(path, "Comment", "Good communication", "btnsubmit", "Submit");
             string page = admin.PostPage(path, "Comment", "Ask about notice period", "btnsubmit", "Submit");
             Assert.Contains("<td>Ask about notice period</td><td>Admin</td>", page);

@@ -129,16 +129,32 @@ namespace DorveNor.Tests
             public override string FileName { get { return ""; } }
         }
 
+        class PngFile : System.Web.HttpPostedFileBase
+        {
+            public override int ContentLength { get { return 1; } }
+            public override string FileName { get { return "photo.png"; } }
+        }
+
         class Files : System.Web.HttpFileCollectionBase
         {
+            readonly System.Web.HttpPostedFileBase file;
+            public Files(System.Web.HttpPostedFileBase file) { this.file = file; }
             public override int Count { get { return 1; } }
-            public override System.Web.HttpPostedFileBase this[int index] { get { return new EmptyFile(); } }
+            public override System.Web.HttpPostedFileBase this[int index] { get { return file; } }
         }
 
         [Fact]
         public void Common_UploadData_without_a_chosen_file_is_an_error()
         {
-            Assert.Equal("Error, Invalid", Common.UploadData(new Files(), "1", "en", "page"));
+            Assert.Equal("Error, Invalid", Common.UploadData(new Files(new EmptyFile()), "1", "en", "page"));
+        }
+
+        [Fact]
+        public void Image_validators_take_the_formats_given_or_the_default_ones()
+        {
+            Assert.True(ValidationFunc.ImageValidateRatio(new PngFile(), 0, 0).isValid);
+            Assert.True(ValidationFunc.MultiImageValidate(new Files(new PngFile())).isValid);
+            Assert.Equal("Images - Invalid file format ! (Allowed | .gif |)", ValidationFunc.ImageValidateRatioMinSize(new PngFile(), ".gif").Message);
         }
 
         [Fact]

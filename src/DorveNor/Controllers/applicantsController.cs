@@ -18,12 +18,12 @@ namespace DorveNor.Controllers
             {
                 if (!CheckFunc.IsNumeric(id))
                 {
-                    return RedirectToAction("index", "applicants");
+                    return RedirectToAction("index", "applicants", new { id = "" });
                 }
             }
             ApplicantsDetail ad = new ApplicantsDetail();
             ad.dtApplicant = ad.DisplayApplicants(BasicFunc.ToInt32(id));
-            if ((ad.dtApplicant == null) || (ad.dtApplicant.Rows.Count == 0))
+            if (((ad.dtApplicant == null) || (ad.dtApplicant.Rows.Count == 0)) && (ad.PositionID > 0))
             {
                 return Redirect("/applicants");
             }
@@ -69,14 +69,14 @@ namespace DorveNor.Controllers
             {
                 if (!CheckFunc.IsNumeric(id))
                 {
-                    return RedirectToAction("position", "applicants");
+                    return RedirectToAction("position", "applicants", new { id = "" });
                 }
             }
                 ApplicantsDetail ad = new ApplicantsDetail();
             ad.dtApplicant = ad.DisplayApplicantsByPosition(BasicFunc.ToInt32(id));
-            if ((ad.dtApplicant == null) || (ad.dtApplicant.Rows.Count == 0))
+            if (((ad.dtApplicant == null) || (ad.dtApplicant.Rows.Count == 0)) && (ad.PositionID > 0))
             {
-                return RedirectToAction("position", "applicants");
+                return RedirectToAction("position", "applicants", new { id = "" });
             }
             return View(ad);
         }

@@ -108,7 +108,7 @@ namespace DorveNor.Controllers
                     am.ApproveCand(candidateID);
                     if (am.MessageType == "danger")
                     {
-
+                        am.FillData();
                         return View(am);
                     }
                 }
